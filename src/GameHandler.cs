@@ -1,0 +1,9 @@
+/// <summary>
+/// Action has an empty body.
+/// </summary>
+public class GameHandler
+{
+    public void Action()
+    {
+    }
+}
