@@ -10,6 +10,9 @@ public class Main : MonoBehaviour
 
     public bool isEnableExit = true;
 
+    // The address of the published version, a setting of the scene.
+    public string versionUrl = "http://brivavik.com/fm/fm_google_play.json";
+
     private static Main _instance;
 
     private Main() {}
@@ -155,7 +158,7 @@ public class Main : MonoBehaviour
         {
             using (var webClient = new WebClient())
             {
-                var info = webClient.DownloadString("http://brivavik.com/fm/fm_google_play.json");
+                var info = webClient.DownloadString(versionUrl);
                 var appInfo = JsonUtility.FromJson<AppInfo>(info);
                 // Dots are stripped before comparing, so "1.2.3" becomes 123 and must be compared
                 // with an integer published in the same form.

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameUIController : MonoBehaviour
+{
+    public ScoreLabel scoreLabel;
+    public MainBtnController mainBtnConroller;
+    public TutorialController tutorialController;
+}
