@@ -67,9 +67,6 @@ public static class Program
         return Screen();
     }
 
-    /// <summary>
-    /// The active texts, then the active buttons by their label.
-    /// </summary>
     public static string Screen()
     {
         var lines = new List<string>();

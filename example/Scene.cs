@@ -181,9 +181,6 @@ public static class Scene
         return gameObject;
     }
 
-    /// <summary>
-    /// Sets a serialized field, private ones too, as a scene does.
-    /// </summary>
     private static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);

@@ -41,7 +41,7 @@ public class Main : MonoBehaviour
         googlePlayController.Activate();
         googlePlayController.Authenticate();
 
-        CheckActualVersion();
+        StartCoroutine(CheckActualVersion());
     }
 
 
@@ -149,16 +149,21 @@ public class Main : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs synchronously inside Awake, so startup waits on the download. Any failure is swallowed
+    /// Runs as a coroutine, so startup doesn't wait on the download. Any failure is swallowed
     /// and no prompt appears.
     /// </summary>
-    private void CheckActualVersion()
+    private System.Collections.IEnumerator CheckActualVersion()
     {
-        try
+        using (var webClient = new WebClient())
         {
-            using (var webClient = new WebClient())
+            var download = webClient.DownloadStringTaskAsync(versionUrl);
+            while (!download.IsCompleted)
             {
-                var info = webClient.DownloadString(versionUrl);
+                yield return null;
+            }
+            try
+            {
+                var info = download.Result;
                 var appInfo = JsonUtility.FromJson<AppInfo>(info);
                 // Dots are stripped before comparing, so "1.2.3" becomes 123 and must be compared
                 // with an integer published in the same form.
@@ -174,9 +179,9 @@ public class Main : MonoBehaviour
                     ViewDelegate.Instance.AddSubview(confirm);
                 }
             }
-        }
-        catch (System.Exception)
-        {
+            catch (System.Exception)
+            {
+            }
         }
     }
 

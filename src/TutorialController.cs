@@ -12,6 +12,7 @@ public class TutorialController : MonoBehaviour
 
     public void Show()
     {
+        StopAllCoroutines();
         gameObject.SetActive(true);
         _animator.Play("Tutorial_Show");
     }

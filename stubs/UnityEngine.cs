@@ -58,6 +58,11 @@ namespace UnityEngine
         {
             Engine.StartCoroutine(this, routine);
         }
+
+        public void StopAllCoroutines()
+        {
+            Engine.routines.RemoveAll(r => r.Key == this);
+        }
     }
 
     public sealed class GameObject : Object
@@ -461,7 +466,7 @@ namespace UnityEngine
         internal static string loadingScene;
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         private static readonly List<GameObject> _objects = new List<GameObject>();
-        private static readonly List<KeyValuePair<MonoBehaviour, IEnumerator>> _routines = new List<KeyValuePair<MonoBehaviour, IEnumerator>>();
+        internal static readonly List<KeyValuePair<MonoBehaviour, IEnumerator>> routines = new List<KeyValuePair<MonoBehaviour, IEnumerator>>();
 
         public static bool HasQuit { get; internal set; }
 
@@ -504,7 +509,7 @@ namespace UnityEngine
         {
             Input.key = key;
             Input.touches = touches;
-            var routines = _routines.ToArray();
+            var running = routines.ToArray();
             Wake();
             foreach (var component in Live().Where(c => !c.started))
             {
@@ -518,13 +523,13 @@ namespace UnityEngine
                     Call(component, "Update");
                 }
             }
-            foreach (var routine in routines)
+            foreach (var routine in running)
             {
                 var wait = routine.Value.Current as WaitForSeconds;
                 var operation = routine.Value.Current as AsyncOperation;
                 if (!routine.Key.gameObject.activeInHierarchy)
                 {
-                    _routines.Remove(routine);
+                    routines.Remove(routine);
                 }
                 else if ((wait == null || (wait.seconds -= Time.deltaTime) <= 0.0001f) && (operation == null || operation.isDone))
                 {
@@ -547,7 +552,7 @@ namespace UnityEngine
         internal static void StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             var entry = new KeyValuePair<MonoBehaviour, IEnumerator>(owner, routine);
-            _routines.Add(entry);
+            routines.Add(entry);
             Advance(entry);
         }
 
@@ -570,7 +575,7 @@ namespace UnityEngine
         {
             if (!routine.Value.MoveNext())
             {
-                _routines.Remove(routine);
+                routines.Remove(routine);
             }
         }
 
@@ -585,7 +590,7 @@ namespace UnityEngine
                 }
                 gameObject.destroyed = true;
             }
-            _routines.RemoveAll(r => r.Key.gameObject.destroyed);
+            routines.RemoveAll(r => r.Key.gameObject.destroyed);
         }
 
         private static void Call(Component component, string method)

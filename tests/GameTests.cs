@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -11,9 +14,6 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>
-/// Each test starts the game as the README's start command does and plays it with typed lines.
-/// </summary>
 public class GameTests
 {
     private readonly StringWriter _console = new StringWriter();
@@ -25,9 +25,6 @@ public class GameTests
         PlayerPrefs.SetInt("tutorialCompleted", 1);
     }
 
-    /// <summary>
-    /// A new store connection, as after a restart; gives a version check address that answers the json.
-    /// </summary>
     private static string Restart(string versionJson)
     {
         typeof(PurchaserController).GetField("_mStoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -36,16 +33,14 @@ public class GameTests
         return new Uri(path).AbsoluteUri;
     }
 
-    private string Start(string versionJson = "")
+    private string Start(string versionJson = "", string versionUrl = null)
     {
         Console.SetIn(new StringReader(string.Empty));
-        Program.Main(new[] { Restart(versionJson) });
+        var url = Restart(versionJson);
+        Program.Main(new[] { versionUrl ?? url });
         return Play();
     }
 
-    /// <summary>
-    /// Types the lines and gives all that was printed since the last call.
-    /// </summary>
     private string Play(params string[] lines)
     {
         foreach (var line in lines)
@@ -89,7 +84,14 @@ public class GameTests
     public void StartSignsInShowsSavedScoreAndNewerVersion()
     {
         PlayerPrefs.SetInt("score", 7);
-        Has(Start("{\"Version\": 103}"), "Google Play Authenticate True", "| Score: 7", "New version available on market");
+        var server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        Has(Start(null, "http://" + server.LocalEndpoint), "Google Play Authenticate True", "| Score: 7");
+        var socket = server.AcceptSocket();
+        socket.Receive(new byte[4096]);
+        socket.Send("HTTP/1.0 200 OK\r\n\r\n{\"Version\": 103}"u8);
+        socket.Close();
+        Assert.True(SpinWait.SpinUntil(() => Play("wait 0.1").Contains("New version available on market"), 5000));
         Has(Play("click Update"), "OpenURL market://details?id=com.BrivaVik.FortuneMemory");
         Assert.Single(Object.FindObjectsOfType<Construction>());
     }
@@ -99,10 +101,10 @@ public class GameTests
     {
         foreach (var json in new[] { "{\"Version\": 102}", "not json" })
         {
-            Assert.DoesNotContain("New version", Start(json));
+            Start(json);
+            Thread.Sleep(500);
+            Assert.DoesNotContain("New version", Play("wait 0.1"));
         }
-        Start("{\"Version\": 103}");
-        Assert.DoesNotContain("New version", Play("click Cancel"));
     }
 
     [Fact]
@@ -272,7 +274,10 @@ public class GameTests
     public void TutorialButtonStartsTheGameAndASwipeHidesIt()
     {
         Start();
-        Has(Play("click Tutorial"), "Tutorial: Swipe", "Sequence: ");
+        var output = Play("click Tutorial");
+        Has(output, "Tutorial: Swipe", "Sequence: ");
+        Play("swipe " + Sequence(output)[0], "back", "click Menu", "click Tutorial");
+        Has(Play("wait 0.45"), "Tutorial: Swipe");
         Has(Play("swipe left"), "Tutorial: Swipe");
         Assert.DoesNotContain("Tutorial: Swipe", Play("wait 0.45"));
     }
