@@ -8,18 +8,11 @@ public class GoogleSheetController : MonoBehaviour
 
     public bool LoadData()
     {
-        var isSuccess = false;
-
         // Resources.Load returns null when no asset is named "sheetData" or it is not a
         // GoogleSheetData, and LoadData then reports false.
         _sheetData = Resources.Load("sheetData") as GoogleSheetData;
 
-        if (_sheetData != null)
-        {
-            isSuccess = true;
-        }
-
-        return isSuccess;
+        return _sheetData != null;
     }
 
     /// <summary>

@@ -58,9 +58,7 @@ public sealed class LevelManager : MonoBehaviour
     /// </summary>
     private IEnumerator LoadLevelAsync(string levelName, Action callback)
     {
-        var async = Application.LoadLevelAdditiveAsync(levelName);
-
-        yield return async;
+        yield return Application.LoadLevelAdditiveAsync(levelName);
 
         if (callback != null)
         {

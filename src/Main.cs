@@ -59,20 +59,16 @@ public class Main : MonoBehaviour
                 {
                     isEnableExit = false;
                     var confirm = ViewDelegate.Instance.GetWindow(View.Window.Confirm);
-                    var cancel = new System.Action(OnCancelClick);
-                    var confirmAction = new System.Action(OnExitConfirmClick);
 
-                    confirm.SetArgs("Exit", "Do you want to quit the game?", "Cancel", "Confirm", cancel, confirmAction);
+                    confirm.SetArgs("Exit", "Do you want to quit the game?", "Cancel", "Confirm", OnCancelClick, OnExitConfirmClick);
                     ViewDelegate.Instance.AddSubview(confirm);
                 }
                 else if(GameController.Instance.IsGameMode && GameController.Instance.GetDeathCount() == 0)
                 {
                     isEnableExit = false;
                     var confirm = ViewDelegate.Instance.GetWindow(View.Window.Confirm);
-                    var cancel = new System.Action(OnCancelClick);
-                    var confirmAction = new System.Action(OnMainMenuConfirmClick);
 
-                    confirm.SetArgs("Exit", "You want to end the level now?", "Cancel", "Menu", cancel, confirmAction);
+                    confirm.SetArgs("Exit", "You want to end the level now?", "Cancel", "Menu", OnCancelClick, OnMainMenuConfirmClick);
                     ViewDelegate.Instance.AddSubview(confirm);
                 }
             }
@@ -163,8 +159,7 @@ public class Main : MonoBehaviour
             }
             try
             {
-                var info = download.Result;
-                var appInfo = JsonUtility.FromJson<AppInfo>(info);
+                var appInfo = JsonUtility.FromJson<AppInfo>(download.Result);
                 // Dots are stripped before comparing, so "1.2.3" becomes 123 and must be compared
                 // with an integer published in the same form.
                 var version = int.Parse(Application.version.Replace(".", string.Empty));
@@ -172,10 +167,8 @@ public class Main : MonoBehaviour
                 if (appInfo.Version > version)
                 {
                     var confirm = ViewDelegate.Instance.GetWindow(View.Window.Confirm);
-                    var cancel = new System.Action(OnCancelUpdateClick);
-                    var confirmAction = new System.Action(OnUpdateAppClick);
 
-                    confirm.SetArgs("News", "New version available on market", "Cancel", "Update", cancel, confirmAction);
+                    confirm.SetArgs("News", "New version available on market", "Cancel", "Update", OnCancelUpdateClick, OnUpdateAppClick);
                     ViewDelegate.Instance.AddSubview(confirm);
                 }
             }
